@@ -415,7 +415,7 @@ namespace NortaRix.Lib.WPF.Helpers
         /// A null Image is ignored. An empty URL just clears the current picture on the UI thread.
         /// Otherwise the newest request is pushed and the worker is woken.
         /// </summary>
-        internal static void Queue(Image img, string url, Action<bool, Image, string, BitmapImage> callBack)
+        public static void Queue(Image img, string url, Action<bool, Image, string, BitmapImage> callBack)
         {
             if (img == null) { return; }
             if (string.IsNullOrEmpty(url))

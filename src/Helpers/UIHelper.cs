@@ -1,4 +1,6 @@
 namespace NortaRix.Lib.WPF.Helpers {
+    using GalaSoft.MvvmLight;
+    using GalaSoft.MvvmLight.Threading;
     using NortaRix.Lib.WPF.Interfaces;
     using NortaRix.Lib.WPF.Models;
     using NortaRix.Lib.WPF.Toolkits;

@@ -1,3 +1,4 @@
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Windows;
 

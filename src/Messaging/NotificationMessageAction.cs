@@ -1,3 +1,4 @@
+using GalaSoft.MvvmLight.Messaging;
 using System;
 
 namespace NortaRix.Lib.WPF.Messaging

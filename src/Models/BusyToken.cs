@@ -1,3 +1,4 @@
+using GalaSoft.MvvmLight;
 using System;
 
 namespace NortaRix.Lib.WPF.Models

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interactivity;
 using System.Windows.Markup;
+using GalaSoft.MvvmLight.Messaging;
 using NortaRix.Lib.WPF.Helpers;
 using NortaRix.Lib.WPF.Messaging;
 

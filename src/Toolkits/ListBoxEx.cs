@@ -89,7 +89,7 @@ namespace NortaRix.Lib.WPF.Toolkits
         {
             // The static constructor runs once, before the type is first used. The license object
             // is not kept, so it is disposed at once.
-            var license = new LicenseProvider().GetLicense(LicenseManager.CurrentContext, typeof(ListBoxEx), null, true);
+            var license = new Licensing.LicenseProvider().GetLicense(LicenseManager.CurrentContext, typeof(ListBoxEx), null, true);
             if (license != null)
                 license.Dispose();
             // Makes WPF look up the theme style keyed to ListBoxEx instead of ListBox. That

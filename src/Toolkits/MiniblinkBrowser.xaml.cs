@@ -150,7 +150,7 @@ namespace NortaRix.Lib.WPF.Toolkits
                 return string.Empty;
             }
             MiniblinkApi.wkeNetGetMIMEType(job, value);
-            var str = MB.Help.PtrToStringUTF8(MiniblinkApi.wkeGetStringW(value));
+            var str = MB.Help.PtrToStringUTF8(MiniblinkApi.wkeGetString(value));
             // The engine string is deleted after its text has been copied into a managed string;
             // the copy stays valid.
             MiniblinkApi.wkeDeleteString(value);

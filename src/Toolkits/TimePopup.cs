@@ -1,3 +1,4 @@
+using GalaSoft.MvvmLight.Threading;
 using NortaRix.Lib.WPF.Helpers;
 using System;
 using System.Collections.Generic;

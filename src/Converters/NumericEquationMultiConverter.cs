@@ -20,15 +20,17 @@ namespace NortaRix.Lib.WPF.Converters
             // becomes true. This writes into the caller's array.
             if (values[0] == DependencyProperty.UnsetValue) values[0] = double.NaN;
             if (values[1] == DependencyProperty.UnsetValue) values[1] = double.NaN;
-            // Each value goes through ToString and double.Parse, so strings and any numeric type
-            // work. For example, "3" and 5 with ">=" gives false. A missing parameter means "==".
-            if (parAry == null || parAry == "==") return double.Parse(values[0].ToString()) == double.Parse(values[1].ToString());
-            if (parAry == ">") return double.Parse(values[0].ToString()) > double.Parse(values[1].ToString());
-            if (parAry == "<") return double.Parse(values[0].ToString()) < double.Parse(values[1].ToString());
-            if (parAry == ">=") return double.Parse(values[0].ToString()) >= double.Parse(values[1].ToString());
-            if (parAry == "<=") return double.Parse(values[0].ToString()) <= double.Parse(values[1].ToString());
-            if (parAry == "!=") return !(double.Parse(values[0].ToString()) == double.Parse(values[1].ToString()));
-            // An operator that isn't recognised always yields true.
+            // Each value goes through ToString and double.TryParse, so strings and any numeric type
+            // work. For example, "3" and 5 with ">=" gives false. A null or non-numeric value gives
+            // UnsetValue. A missing parameter means "==".
+            if (!double.TryParse(values[0]?.ToString(), out var a) || !double.TryParse(values[1]?.ToString(), out var b)) return DependencyProperty.UnsetValue;
+            if (parAry == null || parAry == "==") return a == b;
+            if (parAry == ">") return a > b;
+            if (parAry == "<") return a < b;
+            if (parAry == ">=") return a >= b;
+            if (parAry == "<=") return a <= b;
+            if (parAry == "!=") return !(a == b);
+            // An operator that isn't recognised yields true for any two numbers.
             return true;
         }
 

@@ -69,10 +69,11 @@ namespace NortaRix.Lib.WPF.Helpers
                     img = null;
                     // Requests whose Image has been collected are skipped.
                     if (t.image?.TryGetTarget(out img) != true) { continue; }
-                    Uri uri = new Uri(t.url, UriKind.RelativeOrAbsolute);
                     BitmapImage bitmapImage = null;
                     try
                     {
+                        // A malformed address fails here, inside the try, like any other request.
+                        Uri uri = new Uri(t.url, UriKind.RelativeOrAbsolute);
                         // This runs synchronously on the UI thread, so the old picture's file
                         // stream is closed before the new one is opened.
                         img.Dispatcher.Invoke(disposeOldImageAcion, t);
@@ -135,8 +136,8 @@ namespace NortaRix.Lib.WPF.Helpers
                         else if ("file".Equals(uri.Scheme, StringComparison.OrdinalIgnoreCase) || LibHelper.IsDriveLetterPath(uri.AbsolutePath))
                         {
                             // Percent-escapes such as %20 are decoded back to the characters of
-                            // the file path.
-                            string path = HttpUtility.UrlDecode(uri.AbsolutePath);
+                            // the file path; a plus sign stays a plus sign.
+                            string path = Uri.UnescapeDataString(uri.AbsolutePath);
                             if (File.Exists(path))
                             {
                                 bitmapImage = new BitmapImage();
@@ -254,14 +255,14 @@ namespace NortaRix.Lib.WPF.Helpers
         private static void RemoveOneFromDownloadingQueue(ImageQueueInfo info)
         {
             // A merged request is removed from the entry's sameQueue, and the key goes once that
-            // list is empty. An entry without a list is removed directly.
+            // list is empty. The entry itself, or an entry without a list, is removed directly.
             if (info == null) { return; }
             lock (downloadingDict)
             {
                 if (downloadingDict.TryGetValue(info.url.ToLower(), out var temp))
                 {
                     var list = temp.sameQueue;
-                    if (list != null)
+                    if (list != null && temp != info)
                     {
                         var key = info.url.ToLower();
                         if (list.Remove(info))
@@ -308,7 +309,8 @@ namespace NortaRix.Lib.WPF.Helpers
 
                 info = userToken[2] as ImageQueueInfo;
                 Image img = null;
-                if (info.image?.TryGetTarget(out img) != true) { return; }
+                // A collected first Image still caches the file and serves the merged requests.
+                info.image?.TryGetTarget(out img);
                 var key = userToken[0].ToString();
                 if (!File.Exists(filePath)) { return; }
                 // If the returned bitmap has a side of exactly 402, it is saved under a new name
@@ -342,7 +344,7 @@ namespace NortaRix.Lib.WPF.Helpers
                 {
                     bitmapImage.Freeze();
                 }
-                var dis = img.Dispatcher;
+                var dis = img?.Dispatcher ?? Application.Current.Dispatcher;
                 // The first request is completed first. Every merged request for the same URL then
                 // gets the same frozen bitmap.
                 dis.BeginInvoke(imageLoadCompletedAction, info, bitmapImage);

@@ -110,6 +110,10 @@ namespace NortaRix.Lib.WPF.Helpers
                     catch
                     {
                     }
+                    finally
+                    {
+                        ownerProcess?.Dispose();
+                    }
                 }
 
                 if (!Directory.Exists(CachedDirectory))
@@ -185,7 +189,7 @@ namespace NortaRix.Lib.WPF.Helpers
 
             if (idx > -1 && idx < url.Length - 1)
             {
-                var queryStr = System.Web.HttpUtility.UrlDecode(url.Substring(idx, url.Length - idx));
+                var queryStr = url.Substring(idx, url.Length - idx);
                 queryStr = queryStr.Substring(1, queryStr.Length - 1);
                 var rqs = queryStr.Split('&');
                 char[] sp = {'='}; Dictionary<string, string> dict = new Dictionary<string, string>();
@@ -197,11 +201,11 @@ namespace NortaRix.Lib.WPF.Helpers
                     {
                         if (key.Length > 0)
                         {
-                            dict[key] = dict[key] + "&" + rqs[i];
+                            dict[key] = dict[key] + "&" + System.Web.HttpUtility.UrlDecode(rqs[i]);
                         }
                         continue;
                     }
-                    key = arr[0].Trim();
+                    key = System.Web.HttpUtility.UrlDecode(arr[0]).Trim();
                     if (arr.Length > 1)
                         dict[key] = System.Web.HttpUtility.UrlDecode(arr[1].Trim());
                     else
@@ -302,7 +306,7 @@ namespace NortaRix.Lib.WPF.Helpers
             {
                 string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(uri);
                 if (fileNameWithoutExtension.Length > 50)
-                    fileNameWithoutExtension.Substring(0, 50);
+                    fileNameWithoutExtension = fileNameWithoutExtension.Substring(0, 50);
                 return fileNameWithoutExtension;
             }
             catch (ArgumentException)
@@ -620,6 +624,7 @@ namespace NortaRix.Lib.WPF.Helpers
             bool isSuccess = false;
             var param = "\"" + filePath + "\"";
             var process = Process.Start("regsvr32", param + " /s");
+            process?.WaitForExit();
             if (process != null && process.HasExited)
             {
                 isSuccess = process.ExitCode == 0;
@@ -718,8 +723,11 @@ namespace NortaRix.Lib.WPF.Helpers
                 fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.None);
                 inUse = false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // Only a file that exists and cannot be opened exclusively is in use; a missing
+                // path or denied access is not.
+                inUse = ex is IOException && !(ex is FileNotFoundException) && !(ex is DirectoryNotFoundException);
             }
             finally
             {
@@ -996,13 +1004,17 @@ namespace NortaRix.Lib.WPF.Helpers
         public static bool HasDirectoryWritePermission(string dirPath)
         {
             if (!Directory.Exists(dirPath)) return false;
-            string currentUserIdentity = Path.Combine(Environment.UserDomainName, Environment.UserName);
-            return
-                Directory.GetAccessControl(dirPath)
-                    .GetAccessRules(true, true, typeof(System.Security.Principal.NTAccount))
+            // Rules for the user or any of the user's groups count; any rule that covers WriteData
+            // (Write, Modify, FullControl) is a write rule, and a Deny rule wins over an Allow.
+            using (var currentUser = WindowsIdentity.GetCurrent())
+            {
+                var rules = Directory.GetAccessControl(dirPath)
+                    .GetAccessRules(true, true, typeof(SecurityIdentifier))
                     .OfType<FileSystemAccessRule>()
-                    .Where(i => i.IdentityReference.Value == currentUserIdentity)
-                    .Any(i => i.FileSystemRights == FileSystemRights.FullControl || i.FileSystemRights == FileSystemRights.Write);
+                    .Where(i => (i.IdentityReference.Equals(currentUser.User) || currentUser.Groups.Contains(i.IdentityReference)) && (i.FileSystemRights & FileSystemRights.WriteData) != 0)
+                    .ToList();
+                return rules.Any(i => i.AccessControlType == AccessControlType.Allow) && !rules.Any(i => i.AccessControlType == AccessControlType.Deny);
+            }
         }
 
         public static void Swap<T>(IList<T> collection, int index1, int index2)
@@ -1284,6 +1296,9 @@ namespace NortaRix.Lib.WPF.Helpers
         {
             url = url?.Trim();
             if (string.IsNullOrEmpty(url) || !IsUrl(url)) return false;
+            // IsUrl also matches text that only contains an address, so the whole string must be
+            // an absolute http or https address before it is handed to the shell.
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)) return false;
 
             try
             {
@@ -1298,7 +1313,8 @@ namespace NortaRix.Lib.WPF.Helpers
 
                 using (var key = Registry.ClassesRoot.OpenSubKey(regKey))
                 {
-                    string s = key.GetValue("").ToString();
+                    string s = key?.GetValue("")?.ToString();
+                    if (s == null) return false;
                     Process.Start(s.Substring(0, s.Length - 8), url);
                 }
                 return true;

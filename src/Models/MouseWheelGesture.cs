@@ -27,11 +27,12 @@ namespace NortaRix.Lib.WPF.Models
         }
 
         /// <summary>
-        /// Any input that is not a wheel event is rejected before Direction is checked.
+        /// Any input that is not a wheel event, or that comes with other modifier keys than
+        /// Modifiers, is rejected before Direction is checked.
         /// </summary>
         public override bool Matches(object targetElement, InputEventArgs inputEventArgs)
         {
-            if (inputEventArgs is MouseWheelEventArgs == false)
+            if (inputEventArgs is MouseWheelEventArgs == false || Keyboard.Modifiers != Modifiers)
             {
                 return false;
             }

@@ -46,7 +46,12 @@ namespace NortaRix.Lib.WPF.Models
                 {
                     value = 1;
                 }
-                Set(ref _pageSize, value);
+                if (Set(ref _pageSize, value))
+                {
+                    RaisePropertyChanged("PageCount");
+                    // Keeps PageIndex within the new page count once a total is known.
+                    if (_totalRecordCount > 0) PageIndex = Math.Min(PageIndex, PageCount);
+                }
             }
         }
 

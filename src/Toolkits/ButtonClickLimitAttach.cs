@@ -74,6 +74,8 @@ namespace NortaRix.Lib.WPF.Toolkits
         }
         private static void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // Selection changes bubbled up from selectors inside the tabs don't lock the control.
+            if (e.OriginalSource != sender) return;
             HandleTabControl(sender, e);
         }
 
@@ -131,6 +133,7 @@ namespace NortaRix.Lib.WPF.Toolkits
         }
         private static void ListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (e.OriginalSource != sender) return;
             HandleListBox(sender, e);
         }
 

@@ -206,6 +206,9 @@ namespace NortaRix.Lib.WPF.Toolkits
                 }
 
                 tabListValues.Add(tabItem.Header.ToString());
+                // Tabs collapsed by an earlier scroll are shown again, as the reset below assumes.
+                if (ItemContainerGenerator.ContainerFromItem(item) is TabItem container)
+                    container.Visibility = Visibility.Visible;
             }
 
             _tabListValues = tabListValues;
@@ -529,6 +532,9 @@ namespace NortaRix.Lib.WPF.Toolkits
 
             private void ExtendedTabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
             {
+                // Selection changes that bubble up from selectors inside the tabs are not ours.
+                if (e.OriginalSource != _extendedTabControl)
+                    return;
                 // Only the first added item is used. When nothing was added, null clears the host.
                 object selectedItem = e.AddedItems != null && e.AddedItems.Count > 0 ? e.AddedItems[0] : null;
                 UpdateSelectedTabItemCacheContent(selectedItem);

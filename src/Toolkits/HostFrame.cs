@@ -146,8 +146,8 @@ namespace NortaRix.Lib.WPF.Toolkits
                 tsource = tsource.Remove(0, 1);
             }
 
-            // The back stack is enumerated newest first. Its entries lose a leading "/" and are
-            // compared case-insensitively with the normalized address.
+            // The back stack is enumerated newest first. Its entries are URL-decoded like the
+            // address, lose a leading "/" and are compared case-insensitively with it.
             if (BackStack != null)
             {
                 // 注意：存在 BackStack 使用默认 Back 不能触发页面更新的问题
@@ -157,7 +157,7 @@ namespace NortaRix.Lib.WPF.Toolkits
 
                 foreach (JournalEntry v in BackStack)
                 {
-                    backSource = v.Source.OriginalString;
+                    backSource = System.Web.HttpUtility.UrlDecode(v.Source.OriginalString);
                     if (backSource.StartsWith("/"))
                     {
                         backSource = backSource.Remove(0, 1);
@@ -200,7 +200,7 @@ namespace NortaRix.Lib.WPF.Toolkits
 
                 foreach (JournalEntry v in ForwardStack)
                 {
-                    forwardSource = v.Source.OriginalString.Trim();
+                    forwardSource = System.Web.HttpUtility.UrlDecode(v.Source.OriginalString.Trim());
                     if (forwardSource.StartsWith("/"))
                     {
                         forwardSource = forwardSource.Remove(0, 1);

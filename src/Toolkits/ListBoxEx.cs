@@ -270,23 +270,30 @@ namespace NortaRix.Lib.WPF.Toolkits
                 return;
 
             m_IsScrolling = true;
-            ICommand cmd = this.ScrollToVEndCommand;
-            if (cmd != null && this.IsVerticalScrollBarAtButtom)
+            try
             {
-                // Steps back 5 units from the end so the bar no longer sits exactly at the end.
-                // The user must reach the end again to request the next page. Units are pixels, or
-                // items when the content scrolls by item.
-                m_ScrollViewer.ScrollToVerticalOffset(Math.Max(0, m_ScrollViewer.VerticalOffset - 5));
-                // The command always receives null as its parameter.
-                cmd.Execute(null);
+                ICommand cmd = this.ScrollToVEndCommand;
+                if (cmd != null && this.IsVerticalScrollBarAtButtom)
+                {
+                    // Steps back 5 units from the end so the bar no longer sits exactly at the end.
+                    // The user must reach the end again to request the next page. Units are pixels,
+                    // or items when the content scrolls by item.
+                    m_ScrollViewer.ScrollToVerticalOffset(Math.Max(0, m_ScrollViewer.VerticalOffset - 5));
+                    // The command always receives null as its parameter.
+                    cmd.Execute(null);
+                }
+                cmd = this.ScrollToHEndCommand;
+                if (cmd != null && this.IsHorizontalScrollBarAtButtom)
+                {
+                    m_ScrollViewer.ScrollToHorizontalOffset(Math.Max(0, m_ScrollViewer.HorizontalOffset - 5));
+                    cmd.Execute(null);
+                }
             }
-            cmd = this.ScrollToHEndCommand;
-            if (cmd != null && this.IsHorizontalScrollBarAtButtom)
+            finally
             {
-                m_ScrollViewer.ScrollToHorizontalOffset(Math.Max(0, m_ScrollViewer.HorizontalOffset - 5));
-                cmd.Execute(null);
+                // Reset even when a command throws, so later scrolling still pages.
+                m_IsScrolling = false;
             }
-            m_IsScrolling = false;
         }
         /// <summary>
         /// 水平滚动条是否已经滚动到最底部
@@ -306,11 +313,11 @@ namespace NortaRix.Lib.WPF.Toolkits
                 var extent = this.m_ScrollViewer.ExtentWidth;
 
                 // An offset of 0 never counts as at the end, so content that fits without
-                // scrolling does not trigger a load. The end is matched exactly, e.g. offset 300 +
-                // viewport 200 == extent 500.
+                // scrolling does not trigger a load. The end is matched to within one unit, so a
+                // rounding error still counts, e.g. offset 300 + viewport 199.99 against extent 500.
                 if (offset != 0)
                 {
-                    if (offset + viewport == extent)
+                    if (extent - (offset + viewport) < 1)
                     {
                         r = true;
                     }
@@ -342,11 +349,11 @@ namespace NortaRix.Lib.WPF.Toolkits
                 var viewport = this.m_ScrollViewer.ViewportHeight;
                 var extent = this.m_ScrollViewer.ExtentHeight;
 
-                // As with the horizontal check, an offset of 0 never counts as at the end. Only an
-                // exact match of offset + viewport to extent counts, e.g. 300 + 200 == 500.
+                // As with the horizontal check, an offset of 0 never counts as at the end, and
+                // offset + viewport must reach extent to within one unit, e.g. 300 + 200 == 500.
                 if (offset != 0)
                 {
-                    if (offset + viewport == extent)
+                    if (extent - (offset + viewport) < 1)
                     {
                         r = true;
                     }

@@ -147,6 +147,7 @@ namespace NortaRix.Lib.WPF.Toolkits
             set { SetValue(MarqueeSpeedInSecondProperty, Math.Max(1, value)); }
         }
         private DependencyPropertyDescriptor _dpdCanvasLeft;
+        private EventHandler _canvasLeftChanged;
 
         static MarqueeTextBlock()
         {
@@ -211,6 +212,10 @@ namespace NortaRix.Lib.WPF.Toolkits
         {
             this.SizeChanged -= MarqueeTextBlock_SizeChanged;
             RemoveAnimation();
+            // The descriptor's registry would keep this control alive; the next start hooks it
+            // again.
+            _dpdCanvasLeft?.RemoveValueChanged(this.tbmarquee, _canvasLeftChanged);
+            _dpdCanvasLeft = null;
         }
 
         private void MarqueeTextBlock_Loaded(object sender, RoutedEventArgs e)
@@ -294,7 +299,7 @@ namespace NortaRix.Lib.WPF.Toolkits
         }
 
         /// <summary>
-        /// Hooked once per instance; the null check keeps later starts from adding more watchers.
+        /// Hooked once while loaded; the null check keeps later starts from adding more watchers.
         /// The watcher picks the fade mask from the current Canvas.Left.
         /// </summary>
         private void BindingCanvasLeftDescriptor()
@@ -302,7 +307,7 @@ namespace NortaRix.Lib.WPF.Toolkits
             if (_dpdCanvasLeft != null)
                 return;
             _dpdCanvasLeft = DependencyPropertyDescriptor.FromProperty(Canvas.LeftProperty, typeof(TextBlock));
-            _dpdCanvasLeft.AddValueChanged(this.tbmarquee, (a, b) =>
+            _dpdCanvasLeft.AddValueChanged(this.tbmarquee, _canvasLeftChanged = (a, b) =>
              {
                  if (MarqueeType == MarqueeTypeEnum.None)
                  {
@@ -374,9 +379,10 @@ namespace NortaRix.Lib.WPF.Toolkits
             da = new DoubleAnimation();
             da.From = -unVisiableLength;
             da.To = -unVisiableLength;
-            // Holds at the far end. One pass lasts 0.15 s plus the slide: 100 px at 20 px/s gives
-            // 5.15 s each way and 10.3 s per round trip with AutoReverse.
-            da.BeginTime = TimeSpan.FromSeconds(Math.Max(0.8, unVisiableLength / MarqueeSpeedInSecond));
+            // Holds at the far end once the slide is over. One pass lasts 0.15 s, the slide and a
+            // 0.15 s hold: 100 px at 20 px/s gives 5.3 s each way and 10.6 s per round trip with
+            // AutoReverse.
+            da.BeginTime = TimeSpan.FromSeconds(0.15 + Math.Max(0.8, unVisiableLength / MarqueeSpeedInSecond));
             da.Duration = TimeSpan.FromMilliseconds(150);
 
             Storyboard.SetTarget(da, this.tbmarquee);

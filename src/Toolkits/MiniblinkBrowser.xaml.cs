@@ -711,14 +711,15 @@ namespace NortaRix.Lib.WPF.Toolkits
         }
 
         /// <summary>
-        /// The disposing flag is not consulted; the finalizer path runs the same steps, guarded by
-        /// the thread check below.
+        /// The core is disposed only from Dispose(): it belongs to the UI thread, and the
+        /// finalizer runs on another. The rest is guarded by the thread check below.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             if (!disposed)
             {
-                core.Dispose();
+                if (disposing)
+                    core.Dispose();
                 try
                 {
                     // VerifyAccess throws InvalidOperationException when not on this control's

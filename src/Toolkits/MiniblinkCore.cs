@@ -173,7 +173,8 @@ namespace NortaRix.Lib.WPF.Toolkits
 
         protected override void Dispose(bool disposing)
         {
-            if (m_WebView != IntPtr.Zero)
+            // Not from the finalizer: the view belongs to the UI thread.
+            if (disposing && m_WebView != IntPtr.Zero)
             {
                 MiniblinkApi.wkeDestroyWebView(m_WebView);
                 m_WebView = IntPtr.Zero;

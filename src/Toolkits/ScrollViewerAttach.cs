@@ -18,7 +18,7 @@ namespace NortaRix.Lib.WPF.Toolkits
             return (bool)itemsControl.GetValue(IsAutoScrollToCenterOfViewProperty);
         }
 
-        public static void SetIsAutoScrollToCenterOfView(ListBox itemsControl, bool value)
+        public static void SetIsAutoScrollToCenterOfView(ItemsControl itemsControl, bool value)
         {
             itemsControl.SetValue(IsAutoScrollToCenterOfViewProperty, value);
         }
@@ -160,8 +160,10 @@ namespace NortaRix.Lib.WPF.Toolkits
                 scrollViewer.LineRight();
             }
 
-            // Pins the vertical offset to the top on every wheel event handled here.
+            // Pins the vertical offset to the top on every wheel event handled here, and keeps the
+            // viewer from scrolling vertically as well.
             scrollViewer.ScrollToTop();
+            e.Handled = true;
         }
     }
 }

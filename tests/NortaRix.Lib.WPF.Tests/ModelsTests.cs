@@ -36,6 +36,19 @@ namespace NortaRix.Lib.WPF.Tests
             pager.TotalRecordCount = 0;
             Assert.Equal(1, pager.PageIndex);
         }
+
+        [Fact]
+        public void LargerPageSizeRaisesPageCountAndPullsPageIndexToTheLastPage()
+        {
+            var pager = new PagerInfo { PageSize = 10, TotalRecordCount = 100, PageIndex = 8 };
+            var changed = new List<string>();
+            pager.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            pager.PageSize = 50;
+
+            Assert.Equal(2, pager.PageIndex);
+            Assert.Contains(nameof(PagerInfo.PageCount), changed);
+        }
     }
 
     public class BusyTokenTests

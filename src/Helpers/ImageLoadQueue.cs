@@ -350,9 +350,9 @@ namespace NortaRix.Lib.WPF.Helpers
                 dis.BeginInvoke(imageLoadCompletedAction, info, bitmapImage);
                 lock (downloadingDict)
                 {
-                    if (downloadingDict.TryGetValue(info.url.ToLower(), out var ss))
+                    if (downloadingDict.TryGetValue(info.url.ToLower(), out var entry))
                     {
-                        var list = ss.sameQueue;
+                        var list = entry.sameQueue;
                         if (list != null)
                         {
                             foreach (var item in list)
@@ -375,9 +375,9 @@ namespace NortaRix.Lib.WPF.Helpers
                 {
                     lock (downloadingDict)
                     {
-                        if (downloadingDict.TryGetValue(info.url.ToLower(), out var ss))
+                        if (downloadingDict.TryGetValue(info.url.ToLower(), out var entry))
                         {
-                            ss.sameQueue?.Clear();
+                            entry.sameQueue?.Clear();
                             downloadingDict.Remove(info.url.ToLower());
                         }
                     }

@@ -282,9 +282,9 @@ namespace NortaRix.Lib.WPF.Helpers
                 foreach (string part in paths)
                     combinedPath = Path.Combine(combinedPath, part);
             }
-            string directionPart = Path.GetDirectoryName(combinedPath);
-            if (!Directory.Exists(directionPart))
-                Directory.CreateDirectory(directionPart);
+            string directoryPart = Path.GetDirectoryName(combinedPath);
+            if (!Directory.Exists(directoryPart))
+                Directory.CreateDirectory(directoryPart);
             return combinedPath;
         }
 
@@ -1020,9 +1020,9 @@ namespace NortaRix.Lib.WPF.Helpers
         public static void Swap<T>(IList<T> collection, int index1, int index2)
         {
             if (index1 == index2 || index1 < 0 || index2 < 0) return;
-            var tEd = collection[index2];
+            var temp = collection[index2];
             collection[index2] = collection[index1];
-            collection[index1] = tEd;
+            collection[index1] = temp;
         }
 
         public static void Swap<T>(IList<T> collection, T item1, T item2)

@@ -128,7 +128,7 @@ namespace NortaRix.Lib.WPF.Helpers
                                        filteredChanges.Count);
 
             TextChange textChange = null;
-            bool flag = false;
+            bool isRejected = false;
 
             if (filteredChanges.First().Offset > 0)
             {
@@ -141,7 +141,7 @@ namespace NortaRix.Lib.WPF.Helpers
             for (int cursor = filteredChanges.First().Offset;
               cursor < text.Length; cursor++)
             {
-                flag = false;
+                isRejected = false;
 
                 for (int index = 0; index < filteredChanges.Count; index++)
                 {
@@ -158,12 +158,12 @@ namespace NortaRix.Lib.WPF.Helpers
                     if (cursor >= textChange.Offset &&
                       cursor < textChange.Offset + textChange.AddedLength)
                     {
-                        flag = true;
+                        isRejected = true;
                         break;
                     }
                 }
 
-                if (flag == false) sb.Append(text[cursor]);
+                if (isRejected == false) sb.Append(text[cursor]);
             }
 
             // Set before the deferred write and cleared only after it, so the TextChanged raised

@@ -86,7 +86,7 @@ namespace NortaRix.Lib.WPF.Toolkits
             ButtonClickLimitAttach.SetMinMilliseconds(this, 300);
         }
 
-        private void ImageRadioButton_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private void ImageCheckBox_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var isEnabled = bool.Parse(e.NewValue.ToString());
 

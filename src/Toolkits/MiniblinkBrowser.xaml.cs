@@ -1003,9 +1003,9 @@ namespace NortaRix.Lib.WPF.Toolkits
 
             // Without an owning window, Win_Closed is never attached, and the core is then
             // disposed only through an explicit Dispose call.
-            Window owidow = Window.GetWindow(this);
-            if (owidow != null)
-                owidow.Closed += Win_Closed;
+            Window ownerWindow = Window.GetWindow(this);
+            if (ownerWindow != null)
+                ownerWindow.Closed += Win_Closed;
 
             // Background priority defers this until pending layout and render work is done. The
             // core becomes visible and its events are attached only then.

@@ -94,10 +94,10 @@ namespace NortaRix.Lib.WPF.Toolkits
                 FrameworkElement element = d as FrameworkElement;
                 if (element.IsLoaded)
                 {
-                    ScrollViewer scrollViewer1 = d.FindFirstVisualChild<ScrollViewer>();
-                    if (scrollViewer1 == null)
+                    ScrollViewer innerScrollViewer = d.FindFirstVisualChild<ScrollViewer>();
+                    if (innerScrollViewer == null)
                         return;
-                    RegisterMouseWheelEvent(scrollViewer1, b);
+                    RegisterMouseWheelEvent(innerScrollViewer, b);
                 }
                 else
                 {
@@ -116,11 +116,11 @@ namespace NortaRix.Lib.WPF.Toolkits
             if (!element.IsVisible)
                 return;
             element.Loaded -= Framework_Loaded;
-            ScrollViewer scrollViewer1 = element.FindFirstVisualChild<ScrollViewer>();
-            if (scrollViewer1 == null)
+            ScrollViewer innerScrollViewer = element.FindFirstVisualChild<ScrollViewer>();
+            if (innerScrollViewer == null)
                 return;
             // Reads the current value, so a change made before loading is honoured.
-            RegisterMouseWheelEvent(scrollViewer1, GetIsExtentMouseWheel(element));
+            RegisterMouseWheelEvent(innerScrollViewer, GetIsExtentMouseWheel(element));
         }
 
         private static void RegisterMouseWheelEvent(ScrollViewer scrollViewer, bool b)

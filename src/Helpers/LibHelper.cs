@@ -291,11 +291,11 @@ namespace NortaRix.Lib.WPF.Helpers
         public static string GetAssemblyVersion(Assembly assembly, bool shortVersion = false)
         {
             if (!shortVersion)
-                return (assembly.GetName().Version.ToString().Split('.')).Aggregate((a, b) => $"{a.PadLeft(2, '0')}.{b.PadLeft(2, '0')}");
+                return assembly.GetName().Version.ToString().Split('.').Aggregate((a, b) => $"{a.PadLeft(2, '0')}.{b.PadLeft(2, '0')}");
             else
             {
                 var vArr = assembly.GetName().Version.ToString().Split('.');
-                return $"{(vArr[0].Length > 2 ? vArr[0].Substring(vArr[0].Length - 2, 2) : vArr[0])}.{((vArr.Skip(1)).Take(2)).Aggregate((a, b) => $"{a.PadLeft(2, '0')}.{b.PadLeft(2, '0')}")}";
+                return $"{(vArr[0].Length > 2 ? vArr[0].Substring(vArr[0].Length - 2, 2) : vArr[0])}.{vArr.Skip(1).Take(2).Aggregate((a, b) => $"{a.PadLeft(2, '0')}.{b.PadLeft(2, '0')}")}";
             }
 
         }
@@ -601,7 +601,7 @@ namespace NortaRix.Lib.WPF.Helpers
             {
                 uriPath.Append("/NortaRix.Lib.WPF").Append(";component/").Append(relativeFile);
             }
-            return new Uri(uriPath.ToString(), UriKind.RelativeOrAbsolute); ;
+            return new Uri(uriPath.ToString(), UriKind.RelativeOrAbsolute);
         }
 
         public static bool IsComRegistered(string clsid)
@@ -641,7 +641,7 @@ namespace NortaRix.Lib.WPF.Helpers
             if (memInfos?.Length > 0)
             {
                 var desType = typeof(DescriptionAttribute);
-                var attrs = (memInfos[0]).GetCustomAttributes(desType, false);
+                var attrs = memInfos[0].GetCustomAttributes(desType, false);
                 if (attrs?.Length > 0)
                     return ((DescriptionAttribute)attrs[0]).Description;
             }
@@ -665,7 +665,7 @@ namespace NortaRix.Lib.WPF.Helpers
                 if (memInfos?.Length > 0)
                 {
                     var desType = typeof(DescriptionAttribute);
-                    var attrs = (memInfos[0]).GetCustomAttributes(desType, false);
+                    var attrs = memInfos[0].GetCustomAttributes(desType, false);
                     if (attrs?.Length > 0)
                         kvs.Add(new KeyValuePair<Enum, string>((Enum)Enum.Parse(enType, name), ((DescriptionAttribute)attrs[0]).Description));
                     else

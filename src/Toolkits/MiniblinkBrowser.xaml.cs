@@ -43,7 +43,7 @@ namespace NortaRix.Lib.WPF.Toolkits
         public static void wkeInitialize(wkeSettings settings)
         {
             // Initializes only once per process; on later calls the settings are ignored.
-            if ((MiniblinkApi.wkeIsInitialize() == 0))
+            if (MiniblinkApi.wkeIsInitialize() == 0)
                 MiniblinkApi.wkeInitializeEx(settings);
         }
 
@@ -53,7 +53,7 @@ namespace NortaRix.Lib.WPF.Toolkits
         public static void wkeFinalize()
         {
             // Calling this when not initialized does nothing, so repeated calls are harmless.
-            if ((MiniblinkApi.wkeIsInitialize() != 0))
+            if (MiniblinkApi.wkeIsInitialize() != 0)
                 MiniblinkApi.wkeFinalize();
         }
 
@@ -71,7 +71,7 @@ namespace NortaRix.Lib.WPF.Toolkits
             {
                 var ptr = MiniblinkApi.wkeGetVersionString();
                 // Returns null when the engine provides no version string.
-                if ((ptr != IntPtr.Zero))
+                if (ptr != IntPtr.Zero)
                 {
                     return Marshal.PtrToStringAnsi(ptr);
                 }
@@ -145,7 +145,7 @@ namespace NortaRix.Lib.WPF.Toolkits
             // Creates an empty engine string for the call to fill. If it cannot be created,
             // string.Empty is returned without querying the job.
             var value = MiniblinkApi.wkeCreateStringW(null, 0);
-            if ((value == IntPtr.Zero))
+            if (value == IntPtr.Zero)
             {
                 return string.Empty;
             }
@@ -754,7 +754,7 @@ namespace NortaRix.Lib.WPF.Toolkits
         /// </summary>
         public static readonly DependencyProperty PathProperty =
             DependencyProperty.Register("Path", typeof(string), typeof(MiniblinkBrowser), new PropertyMetadata(null,
-                new PropertyChangedCallback((ss, ee) => (ss as MiniblinkBrowser).OnPathChanged((ee.NewValue as string)))));
+                new PropertyChangedCallback((ss, ee) => (ss as MiniblinkBrowser).OnPathChanged(ee.NewValue as string))));
 
         /// <summary>
         /// 是否关闭输入法
